@@ -19,8 +19,8 @@ namespace zalrator.SuperDimension
             zalrator.Revit.Aps.Instance.Initialize();
 
             // Api.Controller is created once, so the address set here holds for every later
-            // licence check.
-            Api.Controller.UpdateUri("https://app.example/SuperDimension");
+            // licence check. The SUPERDIMENSION_API_URI setting replaces it, as in test runs.
+            Api.Controller.UpdateUri(System.Environment.GetEnvironmentVariable("SUPERDIMENSION_API_URI") ?? "https://app.example/SuperDimension");
 
             return Result.Succeeded;
         }
