@@ -36,12 +36,16 @@ namespace SuperDimension.Tests
         }
 
         [Fact]
-        public void Line_references_dimension_grids_in_3D()
+        public void Line_references_dimension_grids_in_3D_with_or_without_a_work_plane()
         {
-            var document = Model.New();
-            Host.View3D(document);
-            Host.Run<CommandLineReferences>(document, Grids(document, 0, 6));
-            Assert.Equal(6, Assert.Single(Host.Dimensions(document)).Value.Value, 9);
+            foreach (var workPlane in new[] { true, false })
+            {
+                var document = Model.New();
+                var view = Host.View3D(document);
+                if (!workPlane) view.SketchPlane = null;
+                Host.Run<CommandLineReferences>(document, Grids(document, 0, 6));
+                Assert.Equal(6, Assert.Single(Host.Dimensions(document)).Value.Value, 9);
+            }
         }
 
         [Fact]

@@ -48,6 +48,11 @@ namespace SuperDimension.Tests
             var vertical = Host.Dimensions(document).Last();
             Assert.Equal(new[] { 2.0, 3.0 }, Host.Segments(vertical).OrderBy(e => e));
             Assert.True(((Line)vertical.Curve).Direction.Parallel(XYZ.BasisY));
+
+            // The types are listed when the task runs, not when the caller reads them.
+            var listed = RevitTaskDimension.SelectDimensionTypes().Result;
+            Model.DimensionType(document, "D", DimensionStyleType.Linear);
+            Assert.Equal(new[] { "B", "A" }, listed.Select(e => e.Name));
         }
 
         [Fact]
@@ -90,6 +95,8 @@ namespace SuperDimension.Tests
             Assert.Equal(3, Count(true, true, false));
             Host.View3D(document);
             Assert.Equal(6, Count(false, false, false));
+            Host.View3D(document).SketchPlane = null;
+            Assert.Equal(9, Count(false, false, false));
         }
 
         [Fact]
@@ -101,6 +108,10 @@ namespace SuperDimension.Tests
             items.OrderBy(e => e);
             Assert.Equal(new[] { "A", "B", "C" }, items);
             Assert.All(actions, e => Assert.Equal(NotifyCollectionChangedAction.Move, e));
+
+            var repeated = new ObservableCollection<string> { "A", "C", "A", "B" };
+            repeated.OrderBy(e => e);
+            Assert.Equal(new[] { "A", "A", "B", "C" }, repeated);
         }
     }
 }

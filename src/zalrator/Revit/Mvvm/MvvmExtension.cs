@@ -51,12 +51,13 @@ namespace zalrator.Revit.Mvvm
         /// </summary>
         private static void Move<T>(this ObservableCollection<T> collection, List<T> sortableList)
         {
-            // Each pass puts the right item at index i. Example: [C, A, B] sorted to [A, B, C]: A
-            // moves from 1 to 0 giving [A, C, B], B moves from 2 to 1 giving [A, B, C], and C's
-            // move from 2 to 2 changes nothing.
+            // Each pass puts the right item at index i, looking for it only among the items not yet
+            // placed, so an equal item already in place stays. Example: [C, A, B] sorted to
+            // [A, B, C]: A moves from 1 to 0 giving [A, C, B], B moves from 2 to 1 giving
+            // [A, B, C], and C's move from 2 to 2 changes nothing.
             for (int i = 0; i < sortableList.Count; i++)
             {
-                collection.Move(collection.IndexOf(sortableList[i]), i);
+                collection.Move(collection.Skip(i).ToList().IndexOf(sortableList[i]) + i, i);
             }
         }
 

@@ -62,15 +62,15 @@ namespace zalrator.SuperDimension.Controllers
                 if (document == null)
                     return (IEnumerable<DimensionType>)new List<DimensionType>();
 
-                // The filtered sequence is returned unevaluated, so the collector runs whenever
-                // the caller enumerates it.
+                // The list is built here, inside the API context, so the caller reads no document
+                // after the task ends.
                 return new FilteredElementCollector(document)
                     .WhereElementIsElementType()
                     .OfClass(typeof(DimensionType))
                     .OfType<DimensionType>()
                     .Where(e => e.StyleType == DimensionStyleType.Linear)
                     .Where(e => e.GetSimilarTypes().Any())
-                    ;
+                    .ToList();
             });
         }
 

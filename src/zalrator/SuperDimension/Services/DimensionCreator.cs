@@ -74,13 +74,14 @@ namespace zalrator.SuperDimension.Services
                     XYZ viewUpDirection = view.UpDirection;
                     XYZ viewRightDirection = view.RightDirection;
 
-                    // 3D views take their up and right axes from the sketch plane and skip the
-                    // flag checks below, so in a View3D every direction group is dimensioned.
+                    // 3D views take their up and right axes from the sketch plane, when one is set,
+                    // and skip the flag checks below, so in a View3D every direction group is
+                    // dimensioned.
                     if (view is View3D)
                     {
-                        Plane plane = view.SketchPlane.GetPlane();
-                        viewUpDirection = plane.YVec;
-                        viewRightDirection = plane.XVec;
+                        Plane plane = view.SketchPlane?.GetPlane();
+                        viewUpDirection = plane?.YVec ?? viewUpDirection;
+                        viewRightDirection = plane?.XVec ?? viewRightDirection;
                     }
                     else
                     {

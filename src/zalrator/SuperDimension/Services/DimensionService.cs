@@ -62,10 +62,12 @@ namespace zalrator.SuperDimension.Services
         }
 
         /// <summary>
-        /// Only Line curves keep their value here; any other curve type is passed on as null.
+        /// Only two Line curves are dimensioned; any other curve type gives null, as the other
+        /// builders do for what they cannot dimension.
         /// </summary>
         public Dimension CreateNewDimensionCurves(Document document, View view, Curve curve1, Curve curve2)
         {
+            if (!(curve1 is Line) || !(curve2 is Line)) return null;
             return CreateNewDimensionLines(document, view, curve1 as Line, curve2 as Line);
         }
 
@@ -166,9 +168,10 @@ namespace zalrator.SuperDimension.Services
 
             // In a 3D view whose sketch plane normal is parallel to direction, the line cannot lie
             // in that plane. A temporary sketch plane with a Y-axis normal through origin is set
-            // on the view, and the previous one is restored after creation.
+            // on the view, and the previous one is restored after creation. A 3D view without a
+            // sketch plane keeps none.
             SketchPlane cachedSketchPlane = null;
-            if (view is View3D && direction.CrossProduct(view.SketchPlane.GetPlane().Normal).IsZeroLength())
+            if (view is View3D && view.SketchPlane != null && direction.CrossProduct(view.SketchPlane.GetPlane().Normal).IsZeroLength())
             {
                 cachedSketchPlane = view.SketchPlane;
                 Plane plane = Plane.CreateByNormalAndOrigin(XYZ.BasisY, origin);

@@ -48,6 +48,9 @@ namespace zalrator.SuperDimension.Services
                         transaction = null;
                     }
 
+                    // Disposing the own transaction rolls it back when creation throws, so the
+                    // document is not left with it open.
+                    using (transaction)
                     using (SubTransaction subTransaction = new SubTransaction(document))
                     {
                         subTransaction.Start();
@@ -79,8 +82,8 @@ namespace zalrator.SuperDimension.Services
                         // is one, discards the lines and the dimension, leaving the model
                         // unchanged.
                         subTransaction.RollBack();
+                        if (transaction != null) transaction.RollBack();
                     }
-                    if (transaction != null) transaction.RollBack();
 
                     break;
             }
