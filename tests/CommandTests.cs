@@ -64,6 +64,12 @@ namespace SuperDimension.Tests
             Host.Run<CommandShow>(document, Grids(document, 0, 6));
             Assert.Equal(6, Assert.Single(Host.Dimensions(document)).Value.Value, 9);
             Assert.Empty(new FilteredElementCollector(document).OfClass(typeof(ModelCurve)));
+
+            // A probe that throws, here for want of an active view, leaves no transaction open.
+            document.ActiveView = null;
+            var reference = new ReferenceService().GetLinear(Grids(document, 9)[0], 0);
+            Assert.ThrowsAny<System.Exception>(() => DimensionUtils.GetReferenceDirection(document, reference));
+            using (var transaction = new Transaction(document)) transaction.Start();
         }
 
         [Fact]
