@@ -181,11 +181,3 @@ namespace Autodesk.Revit.DB
         public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
 }
-
-// Namespaces that the add-in names but takes nothing from; a namespace needs a type to be seen
-// from another assembly.
-namespace Autodesk.Revit.DB.Analysis { class Namespace { } }
-namespace Autodesk.Revit.DB.Macros { class Namespace { } }
-namespace Autodesk.Revit.DB.Structure.StructuralSections { class Namespace { } }
-namespace Autodesk.Revit.DB.IFC { class Namespace { } }
-namespace Autodesk.Revit.DB.Visual { class Namespace { } }

@@ -6,18 +6,10 @@
  * CreateNewDimensionReferences. Several builders write reference details to the console for
  * inspection, and Select and Where look up dimension types in the document.
  */
-using Autodesk.Revit;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Analysis;
-using Autodesk.Revit.DB.Macros;
-using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Structure.StructuralSections;
-using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Selection;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security;
 
 namespace zalrator.SuperDimension.Services
 {

@@ -8,7 +8,6 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using zalrator.SuperDimension.Revit.Commands.Private;
 using zalrator.SuperDimension.Services;
 using System;
 using System.Collections.Generic;

@@ -11,8 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.IFC;
-using Autodesk.Revit.DB.Visual;
 using Autodesk.Revit.UI;
 using zalrator.SuperDimension.Services;
 
