@@ -31,7 +31,7 @@ namespace zalrator.SuperDimension
         static IList<IExternalApplication> externalApplications;
 
         /// <summary>
-        /// Construtor (run first)
+        /// Constructor (run first)
         /// </summary>
         public App()
         {

@@ -69,7 +69,7 @@ namespace zalrator.SuperDimension.Services
                 foreach (var geometryReferenceDirectionKey in geometryReferenceDirections)
                 {
                     var geometryReferenceDirection = geometryReferenceDirectionKey.Key;
-                    var geometryRefereces = geometryReferenceDirectionKey.Value;
+                    var geometryReferencesByDirection = geometryReferenceDirectionKey.Value;
 
                     XYZ viewUpDirection = view.UpDirection;
                     XYZ viewRightDirection = view.RightDirection;
@@ -102,16 +102,16 @@ namespace zalrator.SuperDimension.Services
                         }
                     }
 
-                    var origin = geometryService.ComputeCentroid(geometryRefereces.Select(e => e.Origin));
+                    var origin = geometryService.ComputeCentroid(geometryReferencesByDirection.Select(e => e.Origin));
 
-                    var references = geometryRefereces.Select(e => e.Reference);
+                    var references = geometryReferencesByDirection.Select(e => e.Reference);
 
                     if(references.Count() != 0)
                     {
                         // Unites the view bounding boxes of every element in the group, with the
                         // first box seeding the outline.
                         Outline outline = null;
-                        foreach (var geometryRef in geometryRefereces)
+                        foreach (var geometryRef in geometryReferencesByDirection)
                         {
                             var box = geometryRef.Element.get_BoundingBox(view);
                             if (outline == null)
@@ -120,7 +120,7 @@ namespace zalrator.SuperDimension.Services
                             outline.AddPoint(box.Max);
                         }
                         var centerPoint = (outline.MaximumPoint + outline.MinimumPoint) / 2;
-                        var direction = geometryRefereces.First().ReferenceDirection;
+                        var direction = geometryReferencesByDirection.First().ReferenceDirection;
 
                         // d is the cosine between the min-to-centre diagonal and the group
                         // direction; e.g. min (0,0,0), max (4,2,0), direction (1,0,0) gives a

@@ -292,17 +292,17 @@ namespace zalrator.SuperDimension.Services
                 referenceArray.Append(r0);
                 referenceArray.Append(r1);
 
-                List<Reference> referencep = new List<Reference>();
-                referencep.Add(p0);
-                referencep.Add(p1);
-                referencep.Add(rx0);
-                referencep.Add(rx1);
-                referencep.Add(r0);
-                referencep.Add(r1);
+                List<Reference> references = new List<Reference>();
+                references.Add(p0);
+                references.Add(p1);
+                references.Add(rx0);
+                references.Add(rx1);
+                references.Add(r0);
+                references.Add(r1);
 
-                foreach (var referencex in referencep)
+                foreach (var reference in references)
                 {
-                    Console.WriteLine(String.Format("{0} {1}", referencex, referencex.ConvertToStableRepresentation(document)));
+                    Console.WriteLine(String.Format("{0} {1}", reference, reference.ConvertToStableRepresentation(document)));
                 }
 
                 var dimensionType = Where(document, DimensionStyleType.Linear);

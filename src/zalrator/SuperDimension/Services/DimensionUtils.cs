@@ -29,8 +29,7 @@ namespace zalrator.SuperDimension.Services
 
                     BoundingBoxXYZ boundingBox = element.get_BoundingBox(null);
 
-                    // size holds the centre of the element's model bounding box, not its extent.
-                    XYZ size = (boundingBox.Max + boundingBox.Min) / 2;
+                    XYZ centerPoint = (boundingBox.Max + boundingBox.Min) / 2;
 
                     ReferenceArray referenceArray = new ReferenceArray();
                     referenceArray.Append(reference);
@@ -55,17 +54,17 @@ namespace zalrator.SuperDimension.Services
                     {
                         subTransaction.Start();
 
-                        var c0 = size;
+                        var c0 = centerPoint;
                         // This line from the centre along the view's right direction is drawn but
                         // is not referenced by the dimension.
                         NewModelLine(document, c0, c0 + view.RightDirection);
 
                         // The second reference is the start of a line drawn from one unit along X
                         // past the centre back to the centre, so it sits at that offset point.
-                        var u0 = size + XYZ.BasisX;
-                        var u1 = size;
-                        var l0 = NewModelLine(document, u0, u1);
-                        referenceArray.Append(l0.GeometryCurve.GetEndPointReference(0));
+                        var u0 = centerPoint + XYZ.BasisX;
+                        var u1 = centerPoint;
+                        var modelLine = NewModelLine(document, u0, u1);
+                        referenceArray.Append(modelLine.GeometryCurve.GetEndPointReference(0));
 
                         // The probe dimension runs along an unbound line through the model origin
                         // in the view's right direction, and Regenerate makes its final curve
@@ -129,9 +128,9 @@ namespace zalrator.SuperDimension.Services
 
                         document.Create.NewReferencePlane(XYZ.Zero, size, size.CrossProduct(XYZ.BasisZ).Normalize(), view);
 
-                        var l0 = NewModelLine(document, centerPoint + XYZ.BasisX, centerPoint);
+                        var modelLine = NewModelLine(document, centerPoint + XYZ.BasisX, centerPoint);
 
-                        referenceArray.Append(l0.GeometryCurve.GetEndPointReference(1));
+                        referenceArray.Append(modelLine.GeometryCurve.GetEndPointReference(1));
 
                         dimension = document.Create.NewDimension(view, Line.CreateUnbound(XYZ.Zero, view.RightDirection), referenceArray);
 
@@ -157,19 +156,19 @@ namespace zalrator.SuperDimension.Services
         /// </summary>
         public static ModelCurve NewModelLine(Document document, XYZ point1, XYZ point2)
         {
-            var s1 = Line.CreateBound(point1, point2);
+            var line = Line.CreateBound(point1, point2);
 
-            XYZ lineVector = s1.Direction;
+            XYZ lineVector = line.Direction;
             double threshold = 0.000000001;
             // The plane normal is the line direction crossed with Z, or with Y when the line has
             // no XY component, which keeps the cross product non-zero. For example, (1,0,0)×Z
             // gives (0,-1,0), and a vertical (0,0,1)×Y gives (-1,0,0); both planes contain the
             // line through point1.
-            XYZ planeNormal = Math.Abs(lineVector.X) + Math.Abs(lineVector.Y) > threshold ? XYZ.BasisZ : XYZ.BasisY;
+            XYZ axis = Math.Abs(lineVector.X) + Math.Abs(lineVector.Y) > threshold ? XYZ.BasisZ : XYZ.BasisY;
 
-            Plane plane = Plane.CreateByNormalAndOrigin(lineVector.CrossProduct(planeNormal).Normalize(), point1);
+            Plane plane = Plane.CreateByNormalAndOrigin(lineVector.CrossProduct(axis).Normalize(), point1);
             SketchPlane sketchPlane = SketchPlane.Create(document, plane);
-            return document.Create.NewModelCurve(s1, sketchPlane);
+            return document.Create.NewModelCurve(line, sketchPlane);
         }
     }
 }

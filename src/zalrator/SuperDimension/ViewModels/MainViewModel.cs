@@ -83,9 +83,9 @@ namespace zalrator.SuperDimension.ViewModels
         public MainView Window => _Window;
         #endregion
 
-        #region Construtor
+        #region Constructor
         /// <summary>
-        /// Construtor MainViewModel
+        /// Constructor MainViewModel
         /// </summary>
         public MainViewModel()
         {

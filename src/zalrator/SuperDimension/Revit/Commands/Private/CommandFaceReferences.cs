@@ -48,10 +48,10 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
 
                 // Family instances are read with asFamilyInstance true and walls with false; both
                 // sequences are lazy, so GetGeometryFaces runs only when they are enumerated.
-                IEnumerable<GeometryService.GeometryFace> geometryFaces = familyInstances.SelectMany(g => geometryService.GetGeometryFaces(g, view, asFamilyInstance: true));
-                IEnumerable<GeometryService.GeometryFace> geometryFaces2 = walls.SelectMany(g => geometryService.GetGeometryFaces(g, view, asFamilyInstance: false));
+                IEnumerable<GeometryService.GeometryFace> familyInstanceFaces = familyInstances.SelectMany(g => geometryService.GetGeometryFaces(g, view, asFamilyInstance: true));
+                IEnumerable<GeometryService.GeometryFace> wallFaces = walls.SelectMany(g => geometryService.GetGeometryFaces(g, view, asFamilyInstance: false));
 
-                var groups = geometryService.GroupGeometryBase(geometryFaces, geometryFaces2);
+                var groups = geometryService.GroupGeometryBase(familyInstanceFaces, wallFaces);
                 foreach (var group in groups)
                 {
 
@@ -74,15 +74,15 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
                     dimensionPoint = new XYZ(outline.MinimumPoint.X, outline.MaximumPoint.Y, outline.MaximumPoint.Z);
                     var differencePoint = (outline.MaximumPoint - outline.MinimumPoint);
 
-                    var center = group.Key;
-                    dimensionPoint = dimensionPoint + center;
+                    var direction = group.Key;
+                    dimensionPoint = dimensionPoint + direction;
 
                     var references = group.Value.Select(e => e.Reference);
                     try
                     {
                         // Failures are caught per group, so the remaining groups are still
                         // dimensioned and committed.
-                        dimensionService.CreateNewDimensionReferencesOld(document, view, dimensionPoint, center, references.ToArray());
+                        dimensionService.CreateNewDimensionReferencesOld(document, view, dimensionPoint, direction, references.ToArray());
                     }
                     catch (Exception e)
                     {

@@ -44,17 +44,17 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
             {
                 transaction.Start("TransactionName");
 
-                IEnumerable<GeometryService.GeometryFace> geometryFaces = familyInstances.SelectMany(g => geometryService.GetGeometryFaces(g, view, asFamilyInstance: true));
-                IEnumerable<GeometryService.GeometryLine> geometryFaces2 = mepCurves.SelectMany(g => geometryService.GetGeometryLines(g, view, asFamilyInstance: false));
+                IEnumerable<GeometryService.GeometryFace> familyInstanceFaces = familyInstances.SelectMany(g => geometryService.GetGeometryFaces(g, view, asFamilyInstance: true));
+                IEnumerable<GeometryService.GeometryLine> mepCurveLines = mepCurves.SelectMany(g => geometryService.GetGeometryLines(g, view, asFamilyInstance: false));
 
                 // The MEP curve lines are passed ahead of the family instance faces, and both
                 // sequences are enumerated lazily from here.
-                var groups = geometryService.GroupGeometryBase(geometryFaces2, geometryFaces);
+                var groups = geometryService.GroupGeometryBase(mepCurveLines, familyInstanceFaces);
                 foreach (var group in groups)
                 {
 
                     Console.WriteLine($"{group.Key} {group.Value.Count}");
-                    var center = group.Key;
+                    var direction = group.Key;
                     var references = group.Value.Select(e => e.Reference);
                     var points = group.Value.Select(e => e.Origin).ToList();
                     // Each group needs at least one item: First throws on an empty one, and
@@ -74,7 +74,7 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
                     try
                     {
                         // Exceptions are caught per group, so later groups are still dimensioned.
-                        dimensionService.CreateNewDimensionReferencesOld(document, view, dimensionPoint, center, references.ToArray());
+                        dimensionService.CreateNewDimensionReferencesOld(document, view, dimensionPoint, direction, references.ToArray());
                     }
                     catch (Exception e)
                     {

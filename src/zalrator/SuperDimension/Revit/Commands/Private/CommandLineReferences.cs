@@ -45,15 +45,15 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
             {
                 transaction.Start("TransactionName");
 
-                IEnumerable<GeometryService.GeometryLine> networkLines = grids.SelectMany(g => geometryService.GetGeometryLines(g, view, asFamilyInstance: false));
+                IEnumerable<GeometryService.GeometryLine> gridLines = grids.SelectMany(g => geometryService.GetGeometryLines(g, view, asFamilyInstance: false));
                 IEnumerable<GeometryService.GeometryLine> familyLines = familyInstances.SelectMany(g => geometryService.GetGeometryLines(g, view, asFamilyInstance: true));
-                IEnumerable<GeometryService.GeometryFace> geometryFaces = walls.SelectMany(g => geometryService.GetGeometryFaces(g, view, asFamilyInstance: false));
+                IEnumerable<GeometryService.GeometryFace> wallFaces = walls.SelectMany(g => geometryService.GetGeometryFaces(g, view, asFamilyInstance: false));
                 // Counting enumerates the deferred wall query, so GetGeometryFaces runs once here
                 // and again at each later enumeration.
-                Console.WriteLine(geometryFaces.Count());
+                Console.WriteLine(wallFaces.Count());
 
 
-                var groups = geometryService.GroupGeometryBase(networkLines, familyLines, geometryFaces);
+                var groups = geometryService.GroupGeometryBase(gridLines, familyLines, wallFaces);
                 foreach (var group in groups)
                 {
 
@@ -75,13 +75,13 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
                     dimensionPoint = new XYZ(outline.MinimumPoint.X, outline.MaximumPoint.Y, outline.MaximumPoint.Z);
                     var differencePoint = (outline.MaximumPoint - outline.MinimumPoint);
 
-                    var center = group.Key;
-                    dimensionPoint = dimensionPoint + center;
+                    var direction = group.Key;
+                    dimensionPoint = dimensionPoint + direction;
 
                     var references = group.Value.Select(e => e.Reference);
                     try
                     {
-                        dimensionService.CreateNewDimensionReferencesOld(document, view, dimensionPoint, center, references.ToArray());
+                        dimensionService.CreateNewDimensionReferencesOld(document, view, dimensionPoint, direction, references.ToArray());
                     }
                     catch (Exception e)
                     {

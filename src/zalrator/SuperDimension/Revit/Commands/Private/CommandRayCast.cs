@@ -46,9 +46,9 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
                     var refer = reference.GetReference();
                     // Proximity is the distance from the ray origin to the hit point, in the
                     // document's internal length units.
-                    var p = reference.Proximity;
-                    Line hit = Line.CreateUnbound(start, dir * p);
-                    Console.WriteLine(p);
+                    var proximity = reference.Proximity;
+                    Line hit = Line.CreateUnbound(start, dir * proximity);
+                    Console.WriteLine(proximity);
                 }
             }
 
@@ -56,13 +56,13 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
         }
         ReferenceWithContext RayCastWithElement<T>(Document document, XYZ center, XYZ direction) where T:Element
         {
-            View3D v3d = SelectOrCreateView3D(document);
+            View3D view3D = SelectOrCreateView3D(document);
 
             // FindReferenceTarget.Element returns whole-element references rather than faces. The
             // 3D view decides which elements the ray can see.
-            var ri = new ReferenceIntersector(new ElementClassFilter(typeof(T)), FindReferenceTarget.Element, v3d);
+            var referenceIntersector = new ReferenceIntersector(new ElementClassFilter(typeof(T)), FindReferenceTarget.Element, view3D);
             // FindNearest returns null when nothing is hit, and the caller checks for that.
-            var nearest = ri.FindNearest(center, direction);
+            var nearest = referenceIntersector.FindNearest(center, direction);
 
             return nearest;
         }
@@ -72,13 +72,13 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
         {
             FilteredElementCollector collector = new FilteredElementCollector(document);
 
-            var v3f = collector
+            var view3D = collector
                 .OfClass(typeof(View3D))
                 .Cast<View3D>()
-                .FirstOrDefault(v3 => !v3.IsTemplate);
+                .FirstOrDefault(view => !view.IsTemplate);
 
-            if (v3f != null)
-                return v3f;
+            if (view3D != null)
+                return view3D;
 
 
             var viewFamilyTypes = new FilteredElementCollector(document)
@@ -88,15 +88,15 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
             var viewFamilyType = viewFamilyTypes
                 .FirstOrDefault(x => x.ViewFamily == ViewFamily.ThreeDimensional);
 
-            v3f = null;
+            view3D = null;
             using (var transaction = new SuperTransaction(document))
             {
                 transaction.Start("Create 3D View");
-                v3f = View3D.CreateIsometric(document, viewFamilyType.Id);
+                view3D = View3D.CreateIsometric(document, viewFamilyType.Id);
                 transaction.Commit();
             }
 
-            return v3f;
+            return view3D;
         }
     }
 }
