@@ -22,7 +22,6 @@ namespace Autodesk.Revit.DB
         internal IEnumerable<Element> Elements => elements.ToList();
 
         public Element GetElement(ElementId id) => elements.FirstOrDefault(e => e.Id == id);
-        public Element GetElement(Reference reference) => GetElement(reference.ElementId);
 
         public ICollection<ElementId> Delete(ElementId elementId)
         {
@@ -200,10 +199,8 @@ namespace Autodesk.Revit.DB
 
     public class ReferenceWithContext
     {
-        readonly Reference reference;
-        internal ReferenceWithContext(Reference reference, double proximity) { this.reference = reference; Proximity = proximity; }
+        internal ReferenceWithContext(double proximity) { Proximity = proximity; }
         public double Proximity { get; }
-        public Reference GetReference() => reference;
     }
 
     /// <summary>Casts a ray against the boxes of the elements that pass the filter.</summary>
@@ -240,7 +237,7 @@ namespace Autodesk.Revit.DB
                 if (enter > leave || hit < 0) continue;
                 var proximity = hit * direction.GetLength();
                 if (nearest == null || proximity < nearest.Proximity)
-                    nearest = new ReferenceWithContext(new Reference(element), proximity);
+                    nearest = new ReferenceWithContext(proximity);
             }
             return nearest;
         }

@@ -203,7 +203,7 @@ namespace zalrator.SuperDimension
                     // An existing log is replaced by one holding only an Initialize line; with
                     // createFile true a missing log is created. Errors are swallowed, so
                     // Initialize never throws.
-                    if ((File.Exists(FilePath)) | createFile)
+                    if (File.Exists(FilePath) || createFile)
                     {
                         File.Delete(FilePath);
                         AppendText(FilePath, "Initialize");

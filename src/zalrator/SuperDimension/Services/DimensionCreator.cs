@@ -132,7 +132,7 @@ namespace zalrator.SuperDimension.Services
                         // with reference direction (1,0,0), origin becomes (3.106,2,0).
                         origin = outline.MaximumPoint;
                         direction = new XYZ(-direction.X, direction.Y, direction.Z);
-                        origin = origin + 1 * direction * d;
+                        origin = origin + direction * d;
 
                         // An exception while creating or styling one dimension is swallowed, so
                         // the remaining direction groups are still processed.

@@ -185,7 +185,8 @@ namespace zalrator.SuperDimension.Services
 
             if (cachedSketchPlane != null) view.SketchPlane = cachedSketchPlane;
 
-            // Segments measuring zero, within 1e-9, get their displayed text overridden.
+            // Segments measuring zero, within CurveService.tolerance, get their displayed text
+            // overridden.
             if (dimension.NumberOfSegments > 0)
             {
                 foreach (DimensionSegment segment in dimension.Segments)
@@ -194,7 +195,7 @@ namespace zalrator.SuperDimension.Services
                     if (relative != null)
                     {
                         var value = relative.GetValueOrDefault();
-                        if (Math.Abs(value) < 1e-9) segment.ValueOverride = "\r";
+                        if (Math.Abs(value) < CurveService.tolerance) segment.ValueOverride = "\r";
                     }
                 }
             }
@@ -205,7 +206,7 @@ namespace zalrator.SuperDimension.Services
             if (absoluteValue != null)
             {
                 var value = absoluteValue.GetValueOrDefault();
-                if (Math.Abs(value) < 1e-9)
+                if (Math.Abs(value) < CurveService.tolerance)
                 {
                     document.Delete(dimension.Id);
                     dimension = null;
@@ -240,7 +241,7 @@ namespace zalrator.SuperDimension.Services
                     if (relative != null)
                     {
                         var value = relative.GetValueOrDefault();
-                        if (Math.Abs(value) < 1e-9) segment.ValueOverride = "\r";
+                        if (Math.Abs(value) < CurveService.tolerance) segment.ValueOverride = "\r";
                     }
                 }
             }
@@ -249,7 +250,7 @@ namespace zalrator.SuperDimension.Services
             if (absoluteValue != null)
             {
                 var value = absoluteValue.GetValueOrDefault();
-                if (Math.Abs(value) < 1e-9)
+                if (Math.Abs(value) < CurveService.tolerance)
                 {
                     document.Delete(dimension.Id);
                     dimension = null;
@@ -284,8 +285,6 @@ namespace zalrator.SuperDimension.Services
 
                 GeometryService geometryService = new GeometryService();
                 var g0 = geometryService.GetInstanceGeometry<Line>(element, view).First();
-                var p0x = g0.GetEndPoint(0);
-                var p1x = g0.GetEndPoint(1);
                 var rx0 = g0.GetEndPointReference(0);
                 var rx1 = g0.GetEndPointReference(1);
 

@@ -54,16 +54,13 @@ namespace zalrator.SuperDimension.Services
                     {
                         subTransaction.Start();
 
-                        var c0 = centerPoint;
                         // This line from the centre along the view's right direction is drawn but
                         // is not referenced by the dimension.
-                        NewModelLine(document, c0, c0 + view.RightDirection);
+                        NewModelLine(document, centerPoint, centerPoint + view.RightDirection);
 
                         // The second reference is the start of a line drawn from one unit along X
                         // past the centre back to the centre, so it sits at that offset point.
-                        var u0 = centerPoint + XYZ.BasisX;
-                        var u1 = centerPoint;
-                        var modelLine = NewModelLine(document, u0, u1);
+                        var modelLine = NewModelLine(document, centerPoint + XYZ.BasisX, centerPoint);
                         referenceArray.Append(modelLine.GeometryCurve.GetEndPointReference(0));
 
                         // The probe dimension runs along an unbound line through the model origin
@@ -109,10 +106,8 @@ namespace zalrator.SuperDimension.Services
             if (reference.ElementReferenceType == ElementReferenceType.REFERENCE_TYPE_SURFACE ||
                 reference.ElementReferenceType == ElementReferenceType.REFERENCE_TYPE_LINEAR)
             {
-                XYZ size = new XYZ(1, 1, 1);
                 BoundingBoxXYZ boundingBox = element.get_BoundingBox(null);
                 XYZ centerPoint = (boundingBox.Max + boundingBox.Min) / 2;
-                size = centerPoint;
 
                 ReferenceArray referenceArray = new ReferenceArray();
                 referenceArray.Append(reference);
@@ -126,7 +121,7 @@ namespace zalrator.SuperDimension.Services
                     {
                         subTransaction.Start();
 
-                        document.Create.NewReferencePlane(XYZ.Zero, size, size.CrossProduct(XYZ.BasisZ).Normalize(), view);
+                        document.Create.NewReferencePlane(XYZ.Zero, centerPoint, centerPoint.CrossProduct(XYZ.BasisZ).Normalize(), view);
 
                         var modelLine = NewModelLine(document, centerPoint + XYZ.BasisX, centerPoint);
 
@@ -159,12 +154,11 @@ namespace zalrator.SuperDimension.Services
             var line = Line.CreateBound(point1, point2);
 
             XYZ lineVector = line.Direction;
-            double threshold = 0.000000001;
             // The plane normal is the line direction crossed with Z, or with Y when the line has
             // no XY component, which keeps the cross product non-zero. For example, (1,0,0)×Z
             // gives (0,-1,0), and a vertical (0,0,1)×Y gives (-1,0,0); both planes contain the
             // line through point1.
-            XYZ axis = Math.Abs(lineVector.X) + Math.Abs(lineVector.Y) > threshold ? XYZ.BasisZ : XYZ.BasisY;
+            XYZ axis = Math.Abs(lineVector.X) + Math.Abs(lineVector.Y) > CurveService.tolerance ? XYZ.BasisZ : XYZ.BasisY;
 
             Plane plane = Plane.CreateByNormalAndOrigin(lineVector.CrossProduct(axis).Normalize(), point1);
             SketchPlane sketchPlane = SketchPlane.Create(document, plane);

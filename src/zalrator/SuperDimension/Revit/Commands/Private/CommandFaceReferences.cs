@@ -72,7 +72,6 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
                     // The value kept is the corner with minimum X and maximum Y and Z, so origins
                     // (0,0,0) and (4,2,1) give (0,2,1), and the key is added next.
                     dimensionPoint = new XYZ(outline.MinimumPoint.X, outline.MaximumPoint.Y, outline.MaximumPoint.Z);
-                    var differencePoint = (outline.MaximumPoint - outline.MinimumPoint);
 
                     var direction = group.Key;
                     dimensionPoint = dimensionPoint + direction;

@@ -33,17 +33,14 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
             {
                 var box = element.get_BoundingBox(view);
 
-                var start = XYZ.Zero;
-                
                 // The centre is the midpoint of the box corners: Min (0,0,0) and Max (10,4,2) give
                 // (5,2,1).
-                start = (box.Max + box.Min) / 2;
+                var start = (box.Max + box.Min) / 2;
 
                 var dir = XYZ.BasisX;
                 var reference = RayCastWithElement<Wall>(document, start, dir);
                 if (reference != null)
                 {
-                    var refer = reference.GetReference();
                     // Proximity is the distance from the ray origin to the hit point, in the
                     // document's internal length units.
                     var proximity = reference.Proximity;
@@ -62,9 +59,7 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
             // 3D view decides which elements the ray can see.
             var referenceIntersector = new ReferenceIntersector(new ElementClassFilter(typeof(T)), FindReferenceTarget.Element, view3D);
             // FindNearest returns null when nothing is hit, and the caller checks for that.
-            var nearest = referenceIntersector.FindNearest(center, direction);
-
-            return nearest;
+            return referenceIntersector.FindNearest(center, direction);
         }
 
 
@@ -88,7 +83,6 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
             var viewFamilyType = viewFamilyTypes
                 .FirstOrDefault(x => x.ViewFamily == ViewFamily.ThreeDimensional);
 
-            view3D = null;
             using (var transaction = new SuperTransaction(document))
             {
                 transaction.Start("Create 3D View");

@@ -67,7 +67,6 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
                     var reference = referenceService.GetSurface(e, i);
                     if (reference != null)
                     {
-                        var referenceElement = document.GetElement(reference);
                         references.Add(reference);
                     }
                 }
